@@ -1,0 +1,11 @@
+using Newtonsoft.Json;
+
+namespace Terminal.Sdk.Models
+{
+    public class UpdateConfig<TData> where TData : class
+    {
+        [JsonProperty("key")] public string Key { get; set; }
+
+        [JsonProperty("data")] public TData Data { get; set; }
+    }
+}
