@@ -15,6 +15,7 @@ using System.Text;
 using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using RabbitMQ.Client;
 using Terminal.Sdk.Models;
 
 namespace Gateway
@@ -102,7 +103,7 @@ namespace Gateway
                     {
                         Id = id,
                         RabbitMqConfig = _rabbitMq,
-                        Config = terminal.Configs.TryGetValue(key, out var config) ? config : null,
+                        Config = terminal.Configs.TryGetValue(key, out var stored) ? stored : null,
                         Tasks = terminal.Tasks
                             .Where(task => task.Component == key && task.Status == TerminalTaskStatus.InProcess)
                             .ToArray()
@@ -124,14 +125,30 @@ namespace Gateway
                     created.Status = TerminalTaskStatus.InProcess;
                     created.Component = key;
                     terminal.Tasks.Add(created);
+                    Publish(id, key, "task_created", created);
                     return (200, created);
                 case "admin PUT components/{}/config":
-                    return (200, SetConfig(terminal, id, key, Read<JToken>(request)));
+                    var config = SetConfig(terminal, id, key, Read<JToken>(request));
+                    Publish(id, key, "config_updated", config);
+                    return (200, config);
                 case "admin GET":
                     return (200, terminal);
                 default:
                     return (404, null);
             }
+        }
+
+        private void Publish(Guid id, string key, string method, object data)
+        {
+            using var connection = new ConnectionFactory
+            {
+                HostName = _rabbitMq.Host, Port = _rabbitMq.Port, UserName = _rabbitMq.User,
+                Password = _rabbitMq.Password, VirtualHost = _rabbitMq.Vhost
+            }.CreateConnection();
+            using var channel = connection.CreateModel();
+            var queue = channel.QueueDeclare($"terminal.{id}.{key}", false, false, false).QueueName;
+            var message = new TerminalMessage<object> { Method = method, Data = data };
+            channel.BasicPublish("", queue, null, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(message)));
         }
 
         private static ComponentConfig SetConfig(TerminalState terminal, Guid id, string key, JToken data)

@@ -116,6 +116,25 @@ namespace Terminal.Sdk.Tests
         }
 
         [Fact]
+        public async Task MqHandsLiveTasksAndConfigToHandlers()
+        {
+            var task = new TaskCompletionSource<TerminalTask<JObject>>();
+            var config = new TaskCompletionSource<JObject>();
+            using var service = Service();
+            service.OnTaskCreated<JObject>("echo", item => task.TrySetResult(item));
+            service.OnConfigUpdated<JObject>(item => config.TrySetResult(item));
+            await service.ConnectWithMqAsync();
+
+            Admin("POST", "components/app/tasks", "{'method': 'echo', 'payload': {'text': 'live'}}");
+            Admin("PUT", "components/app/config", "{'volume': 7}");
+
+            var received = Task.WhenAll(task.Task, config.Task);
+            Assert.Same(received, await Task.WhenAny(received, Task.Delay(10000)));
+            Assert.Equal("live", (string)(await task.Task).Payload["text"]);
+            Assert.Equal(7, (int)(await config.Task)["volume"]);
+        }
+
+        [Fact]
         public async Task WrongTokenEndsInException()
         {
             await Assert.ThrowsAsync<HttpRequestException>(() => Service("wrong").ConnectAsync());

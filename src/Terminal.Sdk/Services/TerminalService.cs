@@ -8,6 +8,8 @@ using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using RabbitMQ.Client;
+using RabbitMQ.Client.Events;
 using Serilog;
 using Terminal.Sdk.Interfaces;
 using Terminal.Sdk.Models;
@@ -24,6 +26,7 @@ namespace Terminal.Sdk.Services
 
         private Action<JToken> _configHandler;
         private ConnectDTO _connect;
+        private IConnection _connection;
 
         public TerminalService(TerminalSdkSettings settings, IDeviceService deviceService, ILogger logger)
         {
@@ -112,14 +115,44 @@ namespace Terminal.Sdk.Services
             foreach (var task in answer["tasks"] ?? new JArray()) HandleTask(task);
         }
 
-        public Task ConnectWithMqAsync()
+        public async Task ConnectWithMqAsync()
         {
-            throw new NotImplementedException();
+            await ConnectAsync();
+            var config = _connect.RabbitMqConfig;
+            _connection = new ConnectionFactory
+            {
+                HostName = config.Host, Port = config.Port, UserName = config.User, Password = config.Password,
+                VirtualHost = config.Vhost
+            }.CreateConnection();
+            var channel = _connection.CreateModel();
+            var queue = channel.QueueDeclare($"terminal.{_connect.Id}.{_settings.ComponentKey}", false, false, false);
+            var consumer = new EventingBasicConsumer(channel);
+            consumer.Received += (sender, delivery) => HandleMessage(
+                JsonConvert.DeserializeObject<TerminalMessage<JToken>>(Encoding.UTF8.GetString(delivery.Body.ToArray())));
+            channel.BasicConsume(queue.QueueName, true, consumer);
         }
 
         public void Dispose()
         {
+            _connection?.Dispose();
             _httpClient.Dispose();
+        }
+
+        private void HandleMessage(TerminalMessage<JToken> message)
+        {
+            switch (message.Method)
+            {
+                case "config_updated":
+                    var update = message.Data.ToObject<UpdateConfig<JToken>>();
+                    if (update.Key == _settings.ComponentKey) _configHandler?.Invoke(update.Data);
+                    break;
+                case "task_created":
+                    HandleTask(message.Data);
+                    break;
+                default:
+                    _logger.Warning("[TerminalService]: Message of method {Method} dropped", message.Method);
+                    break;
+            }
         }
 
         private void HandleTask(JToken task)
