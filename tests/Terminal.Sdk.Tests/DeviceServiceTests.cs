@@ -3,6 +3,9 @@ using Serilog.Core;
 using Terminal.Sdk.Services;
 using Xunit;
 
+// The device GUID's file and WMI_STANDIN_FILE are shared by the whole process.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Terminal.Sdk.Tests
 {
     public class DeviceServiceTests
