@@ -22,9 +22,9 @@ namespace Terminal.Sdk.Tests
         }
 
         [Fact]
-        public void ClearReadOnlyDeepClearsFilesItReaches()
+        public void ClearReadOnlyDeepClearsNestedFiles()
         {
-            var file = Path.Combine(_root, "sub", "file.txt");
+            var file = Path.Combine(_root, "sub", "deeper", "file.txt");
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.WriteAllText(file, "x");
             File.SetAttributes(file, FileAttributes.ReadOnly);

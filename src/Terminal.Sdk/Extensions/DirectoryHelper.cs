@@ -14,7 +14,7 @@ namespace Terminal.Sdk.Extensions
             ClearReadOnly(parentDirectory);
             parentDirectory.GetDirectories().ToList().ForEach(i =>
             {
-                ClearReadOnly(i);
+                ClearReadOnlyDeep(i);
                 return;
             });
         }
