@@ -15,7 +15,6 @@ namespace Terminal.Sdk.Extensions
             parentDirectory.GetDirectories().ToList().ForEach(i =>
             {
                 ClearReadOnlyDeep(i);
-                return;
             });
         }
 
@@ -25,7 +24,6 @@ namespace Terminal.Sdk.Extensions
             parentDirectory.GetFiles().ToList().ForEach(i =>
             {
                 i.Attributes = FileAttributes.Normal;
-                return;
             });
         }
 
