@@ -272,9 +272,9 @@ namespace Terminal.Sdk.Services
             try
             {
                 using (FileStream fileStream = File.Open(ContextFile, FileMode.Create))
-                using (var streamWriter = new BinaryWriter(fileStream, Encoding.UTF8, false))
+                using (var binaryWriter = new BinaryWriter(fileStream, Encoding.UTF8, false))
                 {
-                    streamWriter.Write(context.DeviceId.ToByteArray());
+                    binaryWriter.Write(context.DeviceId.ToByteArray());
                 }
 
                 return GetContext();
